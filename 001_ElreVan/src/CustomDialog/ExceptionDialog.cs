@@ -1,0 +1,40 @@
+using System;
+using System.Data;
+using System.Linq;
+using System.Windows.Forms;
+
+namespace ElreVan.CustomDialog
+{
+    // To display the detailed exception to the user (in order to avoid code duplication)
+    public partial class ExceptionDialog : Form
+    {
+        public ExceptionDialog()
+        {
+            InitializeComponent();
+        }
+
+        public void SetExceptionMessage(string exceptionMessage) // Environment Info + Exception
+        {
+            tbExceptionMessage.Text = exceptionMessage;
+            // Puts the caret at the start with nothing highlighted, so the message shows from its
+            // first line.
+            tbExceptionMessage.Select(0, 0);
+            // Focus goes to OK so the read-only text boxes don't hold focus and Enter closes the
+            // dialog.
+            btOk.Focus();
+        }
+
+        public void SetExceptionTraceStack(string exceptionTraceStack) // Environment Info + Exception
+        {
+            tbExceptionTraceStack.Text = exceptionTraceStack;
+            btOk.Focus();
+        }
+
+        private void btOk_Click(object sender, EventArgs e)
+        {
+            this.Close();
+        }
+
+    }
+
+}
