@@ -105,7 +105,7 @@ namespace ElreVan.Policy
 				Tracer.LogEntrace();
 
 				// ReturnCode is not written, so an instance from LoadXml always has it at 0.
-				XElement xmlElement = new XElement("PolicyActionParameters");
+				XElement xmlElement = new XElement("CommandAgent");
 
 				// A null string property produces an empty element, which loads back as an empty
 				// string rather than null.

@@ -59,7 +59,7 @@ namespace ElreVan.Reports
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private string ConvertDictionaryToCSV(Dictionary<string, string> mshObject)
+		private string ConvertDictionaryToCSV(Dictionary<string, object> mshObject)
 		{
 			StringBuilder retValue = new StringBuilder();
 			bool first = true;
@@ -75,7 +75,7 @@ namespace ElreVan.Reports
 				// fields as the header.
 				dictionaryValue = string.Empty;
 				if (mshObject.ContainsKey(currColumnName))
-					dictionaryValue = mshObject[currColumnName];
+					dictionaryValue = System.Convert.ToString(mshObject[currColumnName]);
 
 				EscapeAndAppendString(retValue,dictionaryValue );
 			}
@@ -167,7 +167,7 @@ namespace ElreVan.Reports
 				// ++ Write the .csv file data
 				string csvSingleObject;
 
-				foreach (Dictionary<string, string> currObject in worker.DataToExport.Data)
+				foreach (Dictionary<string, object> currObject in worker.DataToExport.Data)
 				{
 					csvSingleObject = worker.ConvertDictionaryToCSV(currObject);
 					worker.WriteToFile(csvSingleObject);

@@ -72,10 +72,10 @@ namespace ElreVan.Utilities
             bool ret = true;
             try
             {
-                // Both paths get a trailing backslash, e.g. "C:\src" becomes "C:\src\"; a path
-                // that already ends with one is left as is.
-                SourcePath = SourcePath.EndsWith(@"\") ? SourcePath : SourcePath + @"\";
-                DestinationPath = DestinationPath.EndsWith(@"\") ? DestinationPath : DestinationPath + @"\";
+                // Both paths get a trailing directory separator, the backslash on Windows, e.g.
+                // "C:\src" becomes "C:\src\"; a path that already ends with one is left as is.
+                SourcePath = SourcePath.EndsWith(Path.DirectorySeparatorChar.ToString()) ? SourcePath : SourcePath + Path.DirectorySeparatorChar;
+                DestinationPath = DestinationPath.EndsWith(Path.DirectorySeparatorChar.ToString()) ? DestinationPath : DestinationPath + Path.DirectorySeparatorChar;
 
                 if (Directory.Exists(SourcePath))
                 {

@@ -65,7 +65,7 @@ namespace ElreVan.Policy
 
         public void DeleteXml(Guid pkgid, string folder)
         {
-            File.Delete(folder + "\\" + pkgid + ".pkgx");
+            File.Delete(Path.Combine(folder, pkgid + ".pkgx"));
         }
 
         /// <summary>
