@@ -77,6 +77,7 @@ namespace ElreVan.Tests
             Assert.Equal(new[] { "b", "a", "c" }, StringUtil.RemoveDuplicates(list));
             Assert.Equal(new[] { "b", "c" }, StringUtil.RemoveEntriesFromList(list, new List<string> { "a", "z" }));
             Assert.Equal(new[] { "ab-", "cd-" }, StringUtil.Insert(new List<string> { "ab", "cd" }, 2, "-"));
+            Assert.Equal(new[] { "web01", "web02", "db01" }, StringUtil.GetCommaSeperatedValues("web01, web02,db01"));
         }
 
         [Fact]

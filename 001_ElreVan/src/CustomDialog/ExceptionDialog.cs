@@ -20,14 +20,14 @@ namespace ElreVan.CustomDialog
             // first line.
             tbExceptionMessage.Select(0, 0);
             // Focus goes to OK so the read-only text boxes don't hold focus and Enter closes the
-            // dialog.
-            btOk.Focus();
+            // dialog. As the active control it takes focus once shown, as Focus() can't before.
+            ActiveControl = btOk;
         }
 
         public void SetExceptionTraceStack(string exceptionTraceStack) // Environment Info + Exception
         {
             tbExceptionTraceStack.Text = exceptionTraceStack;
-            btOk.Focus();
+            ActiveControl = btOk;
         }
 
         private void btOk_Click(object sender, EventArgs e)

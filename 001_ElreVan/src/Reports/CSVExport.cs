@@ -158,23 +158,29 @@ namespace ElreVan.Reports
 			// ++ create the .CSV file
 			worker.CreateFileStream();
 
-			// When Data is null the file is still created but stays empty, without a header row.
-			if (worker.DataToExport.Data != null && worker.streamWriter != null)
+			// The file is closed also when a row fails to write.
+			try
 			{
-				// ++ Generate the header row
-				worker.WriteFirstObjectInformation();
-
-				// ++ Write the .csv file data
-				string csvSingleObject;
-
-				foreach (Dictionary<string, object> currObject in worker.DataToExport.Data)
+				// When Data is null the file is still created but stays empty, without a header row.
+				if (worker.DataToExport.Data != null && worker.streamWriter != null)
 				{
-					csvSingleObject = worker.ConvertDictionaryToCSV(currObject);
-					worker.WriteToFile(csvSingleObject);
+					// ++ Generate the header row
+					worker.WriteFirstObjectInformation();
+
+					// ++ Write the .csv file data
+					string csvSingleObject;
+
+					foreach (Dictionary<string, object> currObject in worker.DataToExport.Data)
+					{
+						csvSingleObject = worker.ConvertDictionaryToCSV(currObject);
+						worker.WriteToFile(csvSingleObject);
+					}
 				}
 			}
-
-			worker.CleanUp();
+			finally
+			{
+				worker.CleanUp();
+			}
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void WriteFirstObjectInformation()

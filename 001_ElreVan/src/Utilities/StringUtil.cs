@@ -79,10 +79,14 @@ namespace ElreVan.Utilities
 		{
 			List<string> strings = new List<string>();
 
-			MatchCollection col = new Regex(" *\\(*\\)* *,|^ *\\(*\\)* *| *\\(*\\)* *$").Matches(input);
+			// The pattern matches the separators: a comma with the spaces and brackets before it, and
+			// those at either end of the input. The values between them are kept trimmed, and empty
+			// ones are dropped.
+			string[] col = new Regex(" *\\(*\\)* *,|^ *\\(*\\)* *| *\\(*\\)* *$").Split(input);
 
-			foreach (Match match in col)
-				strings.Add(match.Value);
+			foreach (string value in col)
+				if (value.Trim().Length > 0)
+					strings.Add(value.Trim());
 
 			return strings;
 		}

@@ -220,24 +220,30 @@ namespace ElreVan.ElreVanSystem.DirectoryServices
             // The key is lowercased so DNs that differ only in case share one cache entry, e.g.
             // "DC=X,DC=Y" and "dc=x,dc=y".
             string key = domainOrFGPPDN.ToLower();
-            if (accountPolicyCache.ContainsKey(key))
+            AccountPolicy policy;
+            // The check, the read and the store happen under one lock, so two callers missing the
+            // same key don't both add it.
+            lock (typeof(AccountPolicy))
             {
-                // With useCache false an existing entry is re-read and replaced. A key seen for
-                // the first time is read either way.
-                if (!useCache)
-                    accountPolicyCache[key] = ReadAccountPolicy(new DirectoryEntry("LDAP://" + domainOrFGPPDN), isFGPP);
-            }
-            else
-            {
-                lock (typeof(AccountPolicy))
+                if (accountPolicyCache.ContainsKey(key))
                 {
-                    accountPolicyCache.Add(key, ReadAccountPolicy(new DirectoryEntry("LDAP://" + domainOrFGPPDN), isFGPP));
+                    // With useCache false an existing entry is re-read and replaced. A key seen for
+                    // the first time is read either way.
+                    if (!useCache)
+                        using (DirectoryEntry entry = new DirectoryEntry("LDAP://" + domainOrFGPPDN))
+                            accountPolicyCache[key] = ReadAccountPolicy(entry, isFGPP);
                 }
+                else
+                {
+                    using (DirectoryEntry entry = new DirectoryEntry("LDAP://" + domainOrFGPPDN))
+                        accountPolicyCache.Add(key, ReadAccountPolicy(entry, isFGPP));
+                }
+                policy = accountPolicyCache[key];
             }
             Tracer.LogExit();
             // Callers receive the stored instance itself, so setting its public properties changes
             // the cached policy for later callers.
-            return accountPolicyCache[key];
+            return policy;
         }
 
         /// <summary>
@@ -247,7 +253,8 @@ namespace ElreVan.ElreVanSystem.DirectoryServices
         {
             // The dictionary is replaced rather than cleared, so instances already returned stay
             // with their callers.
-            accountPolicyCache = new Dictionary<string, AccountPolicy>();
+            lock (typeof(AccountPolicy))
+                accountPolicyCache = new Dictionary<string, AccountPolicy>();
         }
 
     }
