@@ -4,8 +4,9 @@
  * advapi32.dll (and GetLastError from kernel32.dll), keeping services in this process's memory.
  * Built with gcc into libadvapi32.so (and linked as libAdvapi32.so and libkernel32.so), which
  * Mono's DllImport finds in the assembly's folder or on LD_LIBRARY_PATH. Strings are char*, as
- * Mono marshals them here. Handle 1 is the manager; a service's handle is its slot plus 2. The
- * machine name and the access rights asked for are ignored.
+ * Mono marshals them here. As on Windows, each open hands out a handle of its own, the address
+ * of an object that CloseServiceHandle frees, and a deleted service goes when its last handle is
+ * closed. The machine name and the access rights asked for are ignored.
  */
 #include <errno.h>
 #include <stdlib.h>
@@ -16,6 +17,7 @@
 #define ERROR_INVALID_HANDLE 6
 #define ERROR_INSUFFICIENT_BUFFER 122
 #define ERROR_SERVICE_DOES_NOT_EXIST 1060
+#define ERROR_SERVICE_MARKED_FOR_DELETE 1072
 #define ERROR_SERVICE_EXISTS 1073
 
 /* The layout of WindowsServiceHelper.QueryServiceConfigStruct (QUERY_SERVICE_CONFIG). */
@@ -36,10 +38,19 @@ typedef struct {
     query_service_config config;
     char *description;
     int running;
+    int handles;
+    int deleted;
 } service;
+
+/* An open handle, to the manager (no service) or to a service. */
+typedef struct handle {
+    service *service;
+    struct handle *next;
+} handle;
 
 static service **services;
 static int slots;
+static handle *handles;
 static int last_error;
 
 static int fail(int error)
@@ -61,43 +72,72 @@ static void replace(char **field, const char *text)
     }
 }
 
-static service *find(void *handle)
+/* Dependencies are a list: each name is closed by a null character, and the list by one more. */
+static size_t list_size(const char *list)
 {
-    long slot = (long)handle - 2;
-    if (slot < 0 || slot >= slots || !services[slot]) {
-        fail(ERROR_INVALID_HANDLE);
-        return NULL;
-    }
-    return services[slot];
+    size_t size = 0;
+    while (list[size])
+        size += strlen(list + size) + 1;
+    return size + 1;
 }
 
-static void *handle_of(const char *name)
+static char *copy_list(const char *list)
+{
+    if (!list)
+        list = "";
+    return memcpy(malloc(list_size(list)), list, list_size(list));
+}
+
+static void *open_handle(service *s)
+{
+    handle *opened = calloc(1, sizeof(handle));
+    opened->service = s;
+    opened->next = handles;
+    handles = opened;
+    if (s)
+        s->handles++;
+    return opened;
+}
+
+static service *find(void *h)
+{
+    for (handle *opened = handles; opened; opened = opened->next)
+        if (opened == h && opened->service)
+            return opened->service;
+    fail(ERROR_INVALID_HANDLE);
+    return NULL;
+}
+
+static service *named(const char *name)
 {
     for (int i = 0; i < slots; i++)
         if (services[i] && strcasecmp(services[i]->name, name) == 0)
-            return (void *)(long)(i + 2);
+            return services[i];
     return NULL;
 }
 
 void *OpenSCManager(const char *machineName, const char *databaseName, int desiredAccess)
 {
-    return (void *)1L;
+    return open_handle(NULL);
 }
 
 void *OpenService(void *manager, const char *serviceName, int desiredAccess)
 {
-    void *handle = serviceName ? handle_of(serviceName) : NULL;
-    if (!handle)
+    service *s = serviceName ? named(serviceName) : NULL;
+    if (!s) {
         fail(ERROR_SERVICE_DOES_NOT_EXIST);
-    return handle;
+        return NULL;
+    }
+    return open_handle(s);
 }
 
 void *CreateService(void *manager, const char *name, const char *displayName, int desiredAccess,
     int serviceType, int startType, int errorControl, const char *pathName, const char *loadOrderGroup,
     int tagId, const char *dependencies, const char *startName, const char *password)
 {
-    if (handle_of(name)) {
-        fail(ERROR_SERVICE_EXISTS);
+    service *existing = named(name);
+    if (existing) {
+        fail(existing->deleted ? ERROR_SERVICE_MARKED_FOR_DELETE : ERROR_SERVICE_EXISTS);
         return NULL;
     }
     service *s = calloc(1, sizeof(service));
@@ -107,7 +147,7 @@ void *CreateService(void *manager, const char *name, const char *displayName, in
     s->config.errorControl = errorControl;
     s->config.binaryPathName = copy(pathName);
     s->config.loadOrderGroup = copy(loadOrderGroup);
-    s->config.dependencies = copy(dependencies);
+    s->config.dependencies = copy_list(dependencies);
     s->config.startName = copy(startName ? startName : "LocalSystem");
     s->config.displayName = copy(displayName ? displayName : name);
 
@@ -117,7 +157,7 @@ void *CreateService(void *manager, const char *name, const char *displayName, in
     if (slot == slots)
         services = realloc(services, ++slots * sizeof(service *));
     services[slot] = s;
-    return (void *)(long)(slot + 2);
+    return open_handle(s);
 }
 
 int QueryServiceConfig(void *handle, void *buffer, int bufferSize, int *bytesNeeded)
@@ -129,9 +169,10 @@ int QueryServiceConfig(void *handle, void *buffer, int bufferSize, int *bytesNee
     char **strings[] = { &s->config.binaryPathName, &s->config.loadOrderGroup, &s->config.dependencies,
         &s->config.startName, &s->config.displayName };
     int count = sizeof(strings) / sizeof(strings[0]);
+    size_t sizes[5];
     int needed = sizeof(query_service_config);
     for (int i = 0; i < count; i++)
-        needed += strlen(*strings[i]) + 1;
+        needed += sizes[i] = strings[i] == &s->config.dependencies ? list_size(*strings[i]) : strlen(*strings[i]) + 1;
     *bytesNeeded = needed;
     if (bufferSize < needed)
         return fail(ERROR_INSUFFICIENT_BUFFER);
@@ -143,9 +184,9 @@ int QueryServiceConfig(void *handle, void *buffer, int bufferSize, int *bytesNee
     char **fields[] = { &config->binaryPathName, &config->loadOrderGroup, &config->dependencies,
         &config->startName, &config->displayName };
     for (int i = 0; i < count; i++) {
-        strcpy(next, *strings[i]);
+        memcpy(next, *strings[i], sizes[i]);
         *fields[i] = next;
-        next += strlen(next) + 1;
+        next += sizes[i];
     }
     return 1;
 }
@@ -165,7 +206,10 @@ int ChangeServiceConfig(void *handle, int serviceType, int startType, int errorC
         s->config.errorControl = errorControl;
     replace(&s->config.binaryPathName, binaryPathName);
     replace(&s->config.loadOrderGroup, loadOrderGroup);
-    replace(&s->config.dependencies, dependencies);
+    if (dependencies) {
+        free(s->config.dependencies);
+        s->config.dependencies = copy_list(dependencies);
+    }
     replace(&s->config.startName, startName);
     replace(&s->config.displayName, displayName);
     return 1;
@@ -191,12 +235,23 @@ int StartService(void *handle, int argumentCount, const char *arguments)
     return 1;
 }
 
+/* Marks the service for deletion; it goes when its last handle is closed. */
 int DeleteService(void *handle)
 {
     service *s = find(handle);
     if (!s)
         return 0;
-    services[(long)handle - 2] = NULL;
+    if (s->deleted)
+        return fail(ERROR_SERVICE_MARKED_FOR_DELETE);
+    s->deleted = 1;
+    return 1;
+}
+
+static void remove_service(service *s)
+{
+    for (int i = 0; i < slots; i++)
+        if (services[i] == s)
+            services[i] = NULL;
     free(s->name);
     free(s->config.binaryPathName);
     free(s->config.loadOrderGroup);
@@ -205,11 +260,19 @@ int DeleteService(void *handle)
     free(s->config.displayName);
     free(s->description);
     free(s);
-    return 1;
 }
 
-void CloseServiceHandle(void *handle)
+void CloseServiceHandle(void *h)
 {
+    for (handle **opened = &handles; *opened; opened = &(*opened)->next)
+        if (*opened == h) {
+            service *s = (*opened)->service;
+            *opened = (*opened)->next;
+            free(h);
+            if (s && --s->handles == 0 && s->deleted)
+                remove_service(s);
+            return;
+        }
 }
 
 int GetLastError(void)

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using System.Xml;
 using ElreVan.Collections.Generic;
 using ElreVan.DirectoryServices;
@@ -97,6 +99,18 @@ namespace ElreVan.Tests
 
             Assert.Equal(1, hosts["web01"]);
             Assert.False(new ElreVanIEqualityStringComparer(StringComparison.Ordinal).Equals("WEB01", "web01"));
+
+            // Where the current culture lowercases I as a dotless i, keys still hash alike.
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("tr-TR");
+            try
+            {
+                Assert.Contains("file", new HashSet<string>(new[] { "FILE" }, new ElreVanIEqualityStringComparer()));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]

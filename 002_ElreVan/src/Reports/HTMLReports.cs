@@ -73,16 +73,12 @@ namespace ElreVan.Reports
         {
             Tracer.LogEntrace(columnNames.Length, data.Count, description, header, noOfRecords);
 
-            // FileMode.Create replaces any existing file at the path.
-            var fileStream = new FileStream(filePath, FileMode.Create, FileAccess.Write, FileShare.Write);
-            var streamWriter = new StreamWriter(fileStream);
-
             var htmlTable = new StringBuilder();
             htmlTable.Append("<HTML><HEAD>");
             // Header and description are written verbatim, unlike cell values, which GetHtmlTable
             // encodes.
             htmlTable.Append(header);
-            htmlTable.Append("\r\n</HEAD><h1 text-align: center; line-height: 10px;>");
+            htmlTable.Append("\r\n</HEAD><h1 style=\"text-align: center; line-height: 10px;\">");
 
             htmlTable.Append(description);
             htmlTable.Append("</h1>");
@@ -92,9 +88,20 @@ namespace ElreVan.Reports
 	    htmlTable.Append("</h3> ");
             htmlTable.Append("\r\n<CENTER>\r\n<h5>\r\n    <pre>");
             htmlTable.Append(GetHtmlTable(columnNames, data));
-            streamWriter.Write(htmlTable);
-            // Closing the writer flushes the text and also closes the underlying file stream.
-            streamWriter.Close();
+
+            // The file is opened once the text is built, so a failure while building leaves an
+            // earlier file as it was. FileMode.Create replaces any existing file at the path.
+            var fileStream = new FileStream(filePath, FileMode.Create, FileAccess.Write, FileShare.Write);
+            var streamWriter = new StreamWriter(fileStream);
+            try
+            {
+                streamWriter.Write(htmlTable);
+            }
+            finally
+            {
+                // Closing the writer flushes the text and also closes the underlying file stream.
+                streamWriter.Close();
+            }
             Tracer.LogExit();
         }
 

@@ -32,8 +32,10 @@ namespace ElreVan.Collections.Generic
 
         public int GetHashCode(string obj)
         {
-            // A null obj throws NullReferenceException here, because ToLower is called on it.
-            return obj.ToLower().GetHashCode();
+            // A null obj throws NullReferenceException here, because ToLower is called on it. The
+            // string is lowercased under the culture the comparison uses, so strings that compare
+            // equal hash alike.
+            return (stringComparision <= StringComparison.CurrentCultureIgnoreCase ? obj.ToLower() : obj.ToLowerInvariant()).GetHashCode();
         }
     }
 }

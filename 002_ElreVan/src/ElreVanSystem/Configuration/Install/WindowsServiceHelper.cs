@@ -3,8 +3,9 @@
  * configuration, finds services by logon account, changes a service's account, and installs,
  * uninstalls and restarts services. GetServiceInfo is the shared reader. The account lookups call
  * it for every service on a server, and ChangeAccount calls it to carry the current settings over.
- * Handles are opened manager first, then service, and each is checked against zero. The reading
- * and account methods throw on failure, while install and uninstall return false.
+ * Handles are opened manager first, then service, each is checked against zero, and both are
+ * closed once the call is done with them. The reading and account methods throw on failure, while
+ * install and uninstall return false.
  */
 using System;
 using System.Collections.Generic;
@@ -38,14 +39,17 @@ namespace ElreVan.ElreVanSystem.Configuration.Install
             // A zero manager handle becomes a Win32Exception, which picks up the last Win32 error
             // because the import sets SetLastError.
             IntPtr sc_handle = OpenSCManager(null, null, (int)SCManagerAccess.GENERIC_ALL);
-            if (sc_handle.ToInt32() <= 0)
+            if (sc_handle == IntPtr.Zero)
                 throw new System.ComponentModel.Win32Exception();
 
             IntPtr sv_handle = OpenService(sc_handle, ServiceName, (int)ServiceAccess.SERVICE_QUERY_CONFIG);
             // A failed open of the service, such as an unknown name, is reported as a
             // NullReferenceException without a message rather than a Win32Exception.
-            if (sv_handle.ToInt32() <= 0)
+            if (sv_handle == IntPtr.Zero)
+            {
+                CloseServiceHandle(sc_handle);
                 throw new System.NullReferenceException();
+            }
 
             int bytesNeeded = 5;
             QueryServiceConfigStruct qscs = new QueryServiceConfigStruct();
@@ -55,15 +59,25 @@ namespace ElreVan.ElreVanSystem.Configuration.Install
             // writes the required size into bytesNeeded. The failure counts as real only when it
             // also reports zero bytes.
             int retVal = QueryServiceConfig(sv_handle, ptrA, 0, ref bytesNeeded);
+            Marshal.FreeCoTaskMem(ptrA);
             if (retVal == 0 && bytesNeeded == 0)
+            {
+                CloseServiceHandle(sv_handle);
+                CloseServiceHandle(sc_handle);
                 throw new System.ComponentModel.Win32Exception();
+            }
 
             // Example: if the first call reported 300 bytes, 300 bytes are allocated here and
             // passed as the size, so the second call can fill them.
             ptrA = Marshal.AllocCoTaskMem(bytesNeeded);
             retVal = QueryServiceConfig(sv_handle, ptrA, bytesNeeded, ref bytesNeeded);
+            CloseServiceHandle(sv_handle);
+            CloseServiceHandle(sc_handle);
             if (retVal == 0)
+            {
+                Marshal.FreeCoTaskMem(ptrA);
                 throw new System.ComponentModel.Win32Exception();
+            }
 
             qscs.binaryPathName = System.IntPtr.Zero;
             qscs.dependencies = System.IntPtr.Zero;
@@ -80,7 +94,7 @@ namespace ElreVan.ElreVanSystem.Configuration.Install
             // PtrToStringAuto reads Unicode on Windows, matching the wide entry point that
             // CharSet.Auto binds. A zero pointer yields null.
             si.binaryPathName = Marshal.PtrToStringAuto(qscs.binaryPathName);
-            si.dependencies = Marshal.PtrToStringAuto(qscs.dependencies);
+            si.dependencies = PtrToDependencies(qscs.dependencies);
             si.displayName = Marshal.PtrToStringAuto(qscs.displayName);
             si.loadOrderGroup = Marshal.PtrToStringAuto(qscs.loadOrderGroup);
             si.startName = Marshal.PtrToStringAuto(qscs.startName);
@@ -104,25 +118,38 @@ namespace ElreVan.ElreVanSystem.Configuration.Install
                 throw new System.NullReferenceException("Service Name not provided.");
 
             IntPtr sc_handle = OpenSCManager(serverName, null, (int)SCManagerAccess.GENERIC_ALL);
-            if (sc_handle.ToInt32() <= 0)
+            if (sc_handle == IntPtr.Zero)
                 throw new System.ComponentModel.Win32Exception();
 
             IntPtr sv_handle = OpenService(sc_handle, ServiceName, (int)ServiceAccess.SERVICE_QUERY_CONFIG);
-            if (sv_handle.ToInt32() <= 0)
+            if (sv_handle == IntPtr.Zero)
+            {
+                CloseServiceHandle(sc_handle);
                 throw new System.NullReferenceException();
+            }
 
             int bytesNeeded = 5;
             QueryServiceConfigStruct qscs = new QueryServiceConfigStruct();
             IntPtr ptrA = Marshal.AllocCoTaskMem(0);
 
             int retVal = QueryServiceConfig(sv_handle, ptrA, 0, ref bytesNeeded);
+            Marshal.FreeCoTaskMem(ptrA);
             if (retVal == 0 && bytesNeeded == 0)
+            {
+                CloseServiceHandle(sv_handle);
+                CloseServiceHandle(sc_handle);
                 throw new System.ComponentModel.Win32Exception();
+            }
 
             ptrA = Marshal.AllocCoTaskMem(bytesNeeded);
             retVal = QueryServiceConfig(sv_handle, ptrA, bytesNeeded, ref bytesNeeded);
+            CloseServiceHandle(sv_handle);
+            CloseServiceHandle(sc_handle);
             if (retVal == 0)
+            {
+                Marshal.FreeCoTaskMem(ptrA);
                 throw new System.ComponentModel.Win32Exception();
+            }
 
             qscs.binaryPathName = System.IntPtr.Zero;
             qscs.dependencies = System.IntPtr.Zero;
@@ -134,7 +161,7 @@ namespace ElreVan.ElreVanSystem.Configuration.Install
             ServiceInfo si = new ServiceInfo();
 
             si.binaryPathName = Marshal.PtrToStringAuto(qscs.binaryPathName);
-            si.dependencies = Marshal.PtrToStringAuto(qscs.dependencies);
+            si.dependencies = PtrToDependencies(qscs.dependencies);
             si.displayName = Marshal.PtrToStringAuto(qscs.displayName);
             si.loadOrderGroup = Marshal.PtrToStringAuto(qscs.loadOrderGroup);
             si.startName = Marshal.PtrToStringAuto(qscs.startName);
@@ -220,14 +247,20 @@ namespace ElreVan.ElreVanSystem.Configuration.Install
             ServiceInfo si = GetServiceInfo(ServiceName);
 
             IntPtr OpenSCManagerHandle = OpenSCManager(null, null, (int)SCManagerAccess.GENERIC_ALL);
-            if (OpenSCManagerHandle.ToInt32() <= 0)
+            if (OpenSCManagerHandle == IntPtr.Zero)
                 throw new System.ComponentModel.Win32Exception();
 
             IntPtr OpenServiceHandle = OpenService(OpenSCManagerHandle, ServiceName, (int)ServiceAccess.SERVICE_CHANGE_CONFIG);
-            if (OpenServiceHandle.ToInt32() <= 0)
+            if (OpenServiceHandle == IntPtr.Zero)
+            {
+                CloseServiceHandle(OpenSCManagerHandle);
                 throw new System.ComponentModel.Win32Exception();
+            }
 
-            int returnvalue = ChangeServiceConfig(OpenServiceHandle, si.serviceType, si.startType, si.errorControl, si.binaryPathName, si.loadOrderGroup, IntPtr.Zero, si.dependencies, Username, Password, si.displayName);
+            // The dependency list is written back closed by two null characters.
+            int returnvalue = ChangeServiceConfig(OpenServiceHandle, si.serviceType, si.startType, si.errorControl, si.binaryPathName, si.loadOrderGroup, IntPtr.Zero, (si.dependencies + "\0\0").ToCharArray(), Username, Password, si.displayName);
+            CloseServiceHandle(OpenServiceHandle);
+            CloseServiceHandle(OpenSCManagerHandle);
             if (returnvalue == 0)
                 throw new System.ComponentModel.Win32Exception();
 
@@ -277,14 +310,14 @@ namespace ElreVan.ElreVanSystem.Configuration.Install
             try
             {
                 IntPtr sc_handle = OpenSCManager(null, null, SC_MANAGER_CREATE_SERVICE);
-                if (sc_handle.ToInt32() != 0)
+                if (sc_handle != IntPtr.Zero)
                 {
                     // Creates an own-process, auto-start service with normal error control, no
                     // load order group, no tag and no dependencies. A null userName means the
                     // LocalSystem account.
                     IntPtr sv_handle = CreateService(sc_handle, svcName, svcDispName, SERVICE_ALL_ACCESS,
                    SERVICE_WIN32_OWN_PROCESS, SERVICE_AUTO_START, SERVICE_ERROR_NORMAL, svcPath, null, 0, null, userName, password);
-                    if (sv_handle.ToInt32() == 0)
+                    if (sv_handle == IntPtr.Zero)
                     {
                         CloseServiceHandle(sv_handle);
                         CloseServiceHandle(sc_handle);
@@ -300,9 +333,10 @@ namespace ElreVan.ElreVanSystem.Configuration.Install
                         // Info level 1 is SERVICE_CONFIG_DESCRIPTION. The structure's string
                         // marshals as ANSI, which matches the ANSI entry point chosen by this
                         // import's default character set. A failure to set the description does
-                        // not stop the install.
-                        if (!(ChangeServiceConfig2(sv_handle, 1, ptr)))
-                            Marshal.FreeHGlobal(ptr);
+                        // not stop the install. The buffer and its string are freed either way.
+                        ChangeServiceConfig2(sv_handle, 1, ptr);
+                        Marshal.DestroyStructure(ptr, typeof(Service_Config_Description));
+                        Marshal.FreeHGlobal(ptr);
 
                         // Returns true only if both creation and start succeed. If creation
                         // succeeds but the start fails, it returns false and the new service stays
@@ -334,7 +368,7 @@ namespace ElreVan.ElreVanSystem.Configuration.Install
         }
 
         /// <summary>
-        /// Stops the local service while it reports Running, then opens it with DELETE and asks the
+        /// Stops the local service and waits for it to stop, then opens it with DELETE and asks the
         /// manager to delete it. Deletion marks the service for removal, and it disappears once no
         /// handles to it remain open. Returns false if the manager or service cannot be opened or
         /// the deletion is refused.
@@ -349,6 +383,7 @@ namespace ElreVan.ElreVanSystem.Configuration.Install
                 try
                 {
                     sc1.Stop();
+                    sc1.WaitForStatus(ServiceControllerStatus.Stopped);
                 }
                 catch (InvalidOperationException ex)
                 {
@@ -361,10 +396,10 @@ namespace ElreVan.ElreVanSystem.Configuration.Install
             IntPtr sc_hndl = OpenSCManager(null, null, GENERIC_WRITE);
             int DELETE = 0x00010000;
 
-            if (sc_hndl.ToInt32() != 0)
+            if (sc_hndl != IntPtr.Zero)
             {
                 IntPtr svc_hndl = OpenService(sc_hndl, svcName, DELETE);
-                if (svc_hndl.ToInt32() != 0)
+                if (svc_hndl != IntPtr.Zero)
                 {
                     int i = DeleteService(svc_hndl);
                     if (i != 0)
@@ -381,7 +416,10 @@ namespace ElreVan.ElreVanSystem.Configuration.Install
                     }
                 }
                 else
+                {
+                    CloseServiceHandle(sc_hndl);
                     return false;
+                }
             }
             else
                 return false;
@@ -432,7 +470,7 @@ namespace ElreVan.ElreVanSystem.Configuration.Install
         private static extern IntPtr OpenService(IntPtr scManager, string serviceName, int desiredAccess);
 
         [DllImport("advapi32.dll", CharSet = CharSet.Auto, SetLastError = true)]
-        private static extern int ChangeServiceConfig(IntPtr service, int serviceType, int startType, int errorControl, string binaryPathName, string loadOrderGroup, IntPtr tagID, string dependencies, string startName, string password, string displayName);
+        private static extern int ChangeServiceConfig(IntPtr service, int serviceType, int startType, int errorControl, string binaryPathName, string loadOrderGroup, IntPtr tagID, char[] dependencies, string startName, string password, string displayName);
 
         [DllImport("advapi32.dll", CharSet = CharSet.Auto, SetLastError = true)]
         private static extern int QueryServiceConfig(IntPtr service, IntPtr queryServiceConfig, int bufferSize, ref int bytesNeeded);
@@ -466,6 +504,24 @@ namespace ElreVan.ElreVanSystem.Configuration.Install
         /// </summary>
         [DllImport("advapi32.dll", CharSet = CharSet.Unicode, SetLastError = true)]
         public static extern bool QueryServiceConfig(IntPtr hService, IntPtr intPtrQueryConfig, uint cbBufSize, out uint pcbBytesNeeded);
+
+        /// <summary>
+        /// Reads a service's dependencies, a list of names each closed by a null character with one
+        /// more closing the list, as the names joined by null characters: "Tcpip\0Dnscache". A zero
+        /// pointer yields null.
+        /// </summary>
+        private static string PtrToDependencies(IntPtr dependencies)
+        {
+            string names = Marshal.PtrToStringAuto(dependencies);
+            for (string name = names; !string.IsNullOrEmpty(name); )
+            {
+                dependencies = IntPtr.Add(dependencies, (name.Length + 1) * Marshal.SystemDefaultCharSize);
+                name = Marshal.PtrToStringAuto(dependencies);
+                if (name.Length > 0)
+                    names += "\0" + name;
+            }
+            return names;
+        }
 
         #region Structs
 
@@ -512,8 +568,8 @@ namespace ElreVan.ElreVanSystem.Configuration.Install
 
         /// <summary>
         /// Stops the local service and waits without a time limit for Stopped, then starts it and
-        /// waits for Running. Every exception is swallowed. If the service is not running, Stop
-        /// throws and the service is left as it was, with no signal to the caller.
+        /// waits for Running. If the service is not running, Stop throws and the service is left as
+        /// it was; every exception reaches the caller.
         /// </summary>
         public static void RestartService(string serviceName)
         {
@@ -527,6 +583,7 @@ namespace ElreVan.ElreVanSystem.Configuration.Install
             }
             catch (Exception ex)
             {
+                throw;
             }
         }
         #endregion
