@@ -48,16 +48,16 @@ namespace ElreVan.Policy
             XElement rootElement = new XElement("Package");
             rootElement.Add(new XAttribute("Name", PackageName));
 
-            XElement appsettings = new XElement("DeployCommands");
-            foreach (CommandAgent app in DeployCommands)
-                appsettings.Add(app.GetXmlElement());
+            XElement deployCommandsElement = new XElement("DeployCommands");
+            foreach (CommandAgent command in DeployCommands)
+                deployCommandsElement.Add(command.GetXmlElement());
 
-            XElement smtpSettings = new XElement("CleanupCommands");
-            foreach (CommandAgent smtp in CleanupCommands)
-                smtpSettings.Add(smtp.GetXmlElement());
+            XElement cleanupCommandsElement = new XElement("CleanupCommands");
+            foreach (CommandAgent command in CleanupCommands)
+                cleanupCommandsElement.Add(command.GetXmlElement());
 
-            rootElement.Add(appsettings);
-            rootElement.Add(smtpSettings);
+            rootElement.Add(deployCommandsElement);
+            rootElement.Add(cleanupCommandsElement);
             rootElement.Save(filePath);
             Tracer.LogExit();
         }

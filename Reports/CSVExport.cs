@@ -59,7 +59,7 @@ namespace ElreVan.Reports
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private string ConvertDictionaryToCSV(Dictionary<string, object> mshObject)
+		private string ConvertDictionaryToCSV(Dictionary<string, object> row)
 		{
 			StringBuilder retValue = new StringBuilder();
 			bool first = true;
@@ -74,8 +74,8 @@ namespace ElreVan.Reports
 				// A column missing from the row gives an empty field, so every row has as many
 				// fields as the header.
 				dictionaryValue = string.Empty;
-				if (mshObject.ContainsKey(currColumnName))
-					dictionaryValue = System.Convert.ToString(mshObject[currColumnName]);
+				if (row.ContainsKey(currColumnName))
+					dictionaryValue = System.Convert.ToString(row[currColumnName]);
 
 				EscapeAndAppendString(retValue,dictionaryValue );
 			}
@@ -98,7 +98,7 @@ namespace ElreVan.Reports
 				
 			// first scan the string to see if there is some thing nasty in there
 			// so we can prevent the work of transformation
-			bool shouldSendToPrinter = false; 
+			bool needsQuotes = false; 
 			// A field holding a tab, line break, space, quote or comma is wrapped in quotes with
 			// each quote doubled: a"b becomes "a""b".
 			for(int i=0; i < source.Length; i++) 
@@ -112,15 +112,15 @@ namespace ElreVan.Reports
 					case ' ':
 					case '"':
 					case ',':
-						shouldSendToPrinter = true;
+						needsQuotes = true;
 						break;
 					default :
 						break;
 				}
-				if (shouldSendToPrinter)
+				if (needsQuotes)
 					break;
 			}
-			if (!shouldSendToPrinter) 
+			if (!needsQuotes) 
 			{
 				dest.Append(source);
 				return;

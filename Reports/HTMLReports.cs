@@ -36,7 +36,7 @@ namespace ElreVan.Reports
                 var row = new Dictionary<string, object>();
                 // Passing the counter as the argument reads the indexer, as reportData[counter]
                 // would.
-                var rows = reportData.GetType().InvokeMember("Item",
+                var rowObject = reportData.GetType().InvokeMember("Item",
                     System.Reflection.BindingFlags.GetProperty, null, reportData,
                     new object[] {counter});
 
@@ -45,8 +45,8 @@ namespace ElreVan.Reports
                     // Each column name must be the name of a public property on the row object, or
                     // InvokeMember throws. Values are kept as strings, with null becoming an empty
                     // string, and a repeated column name makes Add throw.
-                    var value = rows.GetType().InvokeMember(columnNames[column],
-                        System.Reflection.BindingFlags.GetProperty, null, rows, null);
+                    var value = rowObject.GetType().InvokeMember(columnNames[column],
+                        System.Reflection.BindingFlags.GetProperty, null, rowObject, null);
                     row.Add(columnNames[column], value != null ? value.ToString() : string.Empty);
                 }
                 listRows.Add(row);
@@ -122,18 +122,18 @@ namespace ElreVan.Reports
 
             // The flag alternates the row styles: with three rows, the first and third get the
             // maroon style and the second gets the plain font style.
-            var counter = true;
+            var oddRow = true;
             foreach (var row in data)
             {
-                if (counter)
+                if (oddRow)
                 {
                     html.Append("\r\n<TR\r\nstyle=\" color:maroon;background-color:#F7F7DE;\">");
-                    counter = false;
+                    oddRow = false;
                 }
                 else
                 {
                     html.Append("\r\n<TR\r\n        style=\"FONT-FAMILY: 'MS UI Gothic'\">");
-                    counter = true;
+                    oddRow = true;
                 }
                 foreach (var column in columnNames)
                 {

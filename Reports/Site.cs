@@ -14,9 +14,9 @@ namespace ElreVan.Reports {
 		/// designMode is always false, so the hosted component behaves as at run time. Name starts
 		/// as an empty string.
 		/// </summary>
-		public Site(System.ComponentModel.IContainer actvCntr, System.ComponentModel.IComponent prntCmpnt) {
-			this.component = prntCmpnt;
-			this.container = actvCntr;
+		public Site(System.ComponentModel.IContainer container, System.ComponentModel.IComponent component) {
+			this.component = component;
+			this.container = container;
 			this.designMode = false;
 		}
 		public virtual System.ComponentModel.IComponent Component {

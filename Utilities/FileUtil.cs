@@ -26,11 +26,11 @@ namespace ElreVan.Utilities
                 File.Copy(filename, Path.Combine(destinationFolderPath, Path.GetFileName(filename)), true);
             }
             // Copy all sub folders recursively
-            foreach (string filename in Directory.GetDirectories(sourceFolderPath))
+            foreach (string subfolder in Directory.GetDirectories(sourceFolderPath))
             {
                 // The destination subfolder takes the source folder's own name, e.g. C:\src\a is
                 // copied to dest\a.
-                CopyFolder(filename, Path.Combine(destinationFolderPath, new DirectoryInfo(filename).Name));
+                CopyFolder(subfolder, Path.Combine(destinationFolderPath, new DirectoryInfo(subfolder).Name));
             }
             Tracer.LogExit();
         }

@@ -17,9 +17,9 @@ namespace ElreVan.Collections.Generic
             stringComparision = StringComparison.InvariantCultureIgnoreCase;
         }
 
-        public ElreVanIEqualityStringComparer(StringComparison myCulture)
+        public ElreVanIEqualityStringComparer(StringComparison comparisonType)
         {
-            stringComparision = myCulture;
+            stringComparision = comparisonType;
         }
 
         public  bool Equals(string x, string y)

@@ -83,10 +83,10 @@ namespace ElreVan.ElreVanSystem.Windows.Forms
         {
             Tracer.LogEntrace();
             var collectionOfDictFromDGV = new Collection<Dictionary<string, string>>();
-            var collectionOfDictFromDGV1 = GetSelectedCollection(datagridView);
+            var selectedCollection = GetSelectedCollection(datagridView);
             // Example: with five rows and two checked, only those two are returned; with none
             // checked, all five are.
-            if (collectionOfDictFromDGV1.Count == 0)
+            if (selectedCollection.Count == 0)
             {
                 // Rows also holds the new-row placeholder when the grid lets users add rows, so
                 // that row adds a dictionary too in this case.
@@ -101,7 +101,7 @@ namespace ElreVan.ElreVanSystem.Windows.Forms
                 }
             }
             else
-                collectionOfDictFromDGV = collectionOfDictFromDGV1;
+                collectionOfDictFromDGV = selectedCollection;
             Tracer.LogExit(collectionOfDictFromDGV.Count);
             return collectionOfDictFromDGV;
         }
@@ -115,19 +115,19 @@ namespace ElreVan.ElreVanSystem.Windows.Forms
         public static List<Dictionary<string, object>> GetListOfDictFromDGV(DataGridView dataGridView)
         {
             Tracer.LogEntrace();
-            var dictionary = new List<Dictionary<string, object>>();
+            var listOfDict = new List<Dictionary<string, object>>();
             // Values are copied into object-valued dictionaries, the shape
             // HTMLReports.GetHtmlTable takes, and they remain strings.
-            var collectionOfDictFromDgV = GetCollectionOfDictFromDGV(dataGridView);
-            foreach (var row in collectionOfDictFromDgV)
+            var collectionOfDictFromDGV = GetCollectionOfDictFromDGV(dataGridView);
+            foreach (var row in collectionOfDictFromDGV)
             {
                 var dict = new Dictionary<string, object>();
                 foreach (var column in row)
                     dict.Add(column.Key.ToString(), column.Value.ToString());
-                dictionary.Add(dict);
+                listOfDict.Add(dict);
             }
-            Tracer.LogExit(dictionary.Count);
-            return dictionary;
+            Tracer.LogExit(listOfDict.Count);
+            return listOfDict;
         }
 
         /// <summary>
