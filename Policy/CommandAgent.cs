@@ -137,15 +137,15 @@ namespace ElreVan.Policy
 				// the Value access throw.
 				CommandAgent retValue = new CommandAgent();
 
-				retValue.Executer = xmlElement.Element("Executer").Value.ToString();
-				retValue.Arguments = xmlElement.Element("Arguments").Value.ToString();
+				retValue.Executer = xmlElement.Element("Executer").Value;
+				retValue.Arguments = xmlElement.Element("Arguments").Value;
 				retValue.FileCopyOption = (CopyOption) Enum.Parse(typeof(CopyOption), xmlElement.Element("FileCopyOption").Value);
-				retValue.FileOrFolderPath = xmlElement.Element("FileOrFolderPath").Value.ToString();
-				retValue.CopyTo = xmlElement.Element("CopyTo").Value.ToString();
+				retValue.FileOrFolderPath = xmlElement.Element("FileOrFolderPath").Value;
+				retValue.CopyTo = xmlElement.Element("CopyTo").Value;
 				retValue.RunInteractively = bool.Parse(xmlElement.Element("RunInteractively").Value);
 				// SuccessCode stays a string and is not checked to be numeric.
-				retValue.SuccessCode = xmlElement.Element("SuccessCode").Value.ToString();
-				retValue.QuitOnFailure = bool.Parse(xmlElement.Element("QuitOnFailure").Value.ToString());
+				retValue.SuccessCode = xmlElement.Element("SuccessCode").Value;
+				retValue.QuitOnFailure = bool.Parse(xmlElement.Element("QuitOnFailure").Value);
 				return retValue;
 			}
 			#endregion

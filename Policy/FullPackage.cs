@@ -46,9 +46,9 @@ namespace ElreVan.Policy
         public string GetFilePath(string folder)
         {
             if (Directory.Exists(folder))
-                return Path.Combine(folder, PackageGUID.ToString() + ".pkgx");
+                return Path.Combine(folder, PackageGUID + ".pkgx");
             Directory.CreateDirectory(folder);
-            return Path.Combine(folder, PackageGUID.ToString() + ".pkgx");
+            return Path.Combine(folder, PackageGUID + ".pkgx");
         }
 
         /// <summary>

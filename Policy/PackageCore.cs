@@ -8,7 +8,6 @@ using System;
 using System.Collections.Generic;
 using System.Xml.Linq;
 using ElreVan.Utilities;
-using System.ServiceProcess;
 using System.IO;
 
 namespace ElreVan.Policy
@@ -76,7 +75,7 @@ namespace ElreVan.Policy
             if (File.Exists(filePath))
             {
                 XElement rootElement = XElement.Load(filePath);
-                pcore.PackageName = rootElement.Attribute("Name").Value.ToString();
+                pcore.PackageName = rootElement.Attribute("Name").Value;
                 List<CommandAgent> deploycommands = new List<CommandAgent>(); 
                 foreach (XElement e in rootElement.Elements("DeployCommands"))
                     foreach (XElement e1 in e.Elements("CommandAgent"))

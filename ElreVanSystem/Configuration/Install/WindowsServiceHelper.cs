@@ -13,11 +13,6 @@ using System.Runtime.InteropServices;
 using System.ServiceProcess;
 using ElreVan.Utilities;
 using System.ComponentModel;
-using System.Security.Cryptography;
-using System.Data.Common;
-using System.Net.Security;
-using System.Net.Sockets;
-using System.Security.Authentication;
 
 namespace ElreVan.ElreVanSystem.Configuration.Install
 {
@@ -88,7 +83,7 @@ namespace ElreVan.ElreVanSystem.Configuration.Install
             // The native buffer holds the fixed structure followed by the strings its pointer
             // fields refer to. Those strings must therefore be copied out before the buffer is
             // freed below.
-            qscs = (QueryServiceConfigStruct)Marshal.PtrToStructure(ptrA, (new QueryServiceConfigStruct()).GetType());
+            qscs = (QueryServiceConfigStruct)Marshal.PtrToStructure(ptrA, typeof(QueryServiceConfigStruct));
             ServiceInfo si = new ServiceInfo();
 
             // PtrToStringAuto reads Unicode on Windows, matching the wide entry point that
@@ -157,7 +152,7 @@ namespace ElreVan.ElreVanSystem.Configuration.Install
             qscs.loadOrderGroup = System.IntPtr.Zero;
             qscs.startName = System.IntPtr.Zero;
 
-            qscs = (QueryServiceConfigStruct)Marshal.PtrToStructure(ptrA, (new QueryServiceConfigStruct()).GetType());
+            qscs = (QueryServiceConfigStruct)Marshal.PtrToStructure(ptrA, typeof(QueryServiceConfigStruct));
             ServiceInfo si = new ServiceInfo();
 
             si.binaryPathName = Marshal.PtrToStringAuto(qscs.binaryPathName);

@@ -123,7 +123,7 @@ namespace ElreVan.ElreVanSystem.Windows.Forms
             {
                 var dict = new Dictionary<string, object>();
                 foreach (var column in row)
-                    dict.Add(column.Key.ToString(), column.Value.ToString());
+                    dict.Add(column.Key, column.Value);
                 listOfDict.Add(dict);
             }
             Tracer.LogExit(listOfDict.Count);
